@@ -12,7 +12,7 @@ public struct Vector3
         this.z = z;
     }
 
-    public static Vector3 zero => new Vector3(0f, 0f, 0f);
+    public static Vector3 zero => new Vector3();
     public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized => this * (1f / magnitude);
 

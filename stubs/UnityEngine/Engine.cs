@@ -40,7 +40,11 @@ public static class Engine
         Input.NextFrame();
         Send(Live<MonoBehaviour>().Where(b => b.m_Started), "FixedUpdate");
         Step();
-        Send(Live<MonoBehaviour>().Where(b => !b.m_Started).Select(b => { b.m_Started = true; return b; }), "Start");
+        foreach (MonoBehaviour behaviour in Live<MonoBehaviour>().Where(b => !b.m_Started))
+        {
+            behaviour.m_Started = true;
+            Send(new[] { behaviour }, "Start");
+        }
         Send(Live<MonoBehaviour>().Where(b => b.m_Started), "Update");
         Live<Animator>().ForEach(a => a.Enter());
         for (int phase = 0; phase < 3; phase++)
@@ -328,7 +332,7 @@ public static class Input
 
 public static class Resources
 {
-    // The prefab is built out of the scene: not found, not updated, not woken.
+    // The prefab stays out of the scene: not found, updated or woken.
     public static Object Load(string path)
     {
         int count = Engine.Objects.Count;
