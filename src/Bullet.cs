@@ -46,9 +46,7 @@ public class Bullet : MonoBehaviour
 
     private void Shoot() 
     {
-        // Only the world Z component of velocity is compared, so acceleration stops once speed
-        // along world Z passes 50.
-        if (m_RigidBody.velocity.z > 50f) return;
+        if (m_RigidBody.velocity.magnitude > 50f) return;
         // With a 0.02 s physics step, each step adds 600 * 0.02 * 0.02 = 0.24 to speed.
         m_RigidBody.AddForce(transform.forward * (Force * Time.fixedDeltaTime), ForceMode.Acceleration);
     }
@@ -80,6 +78,10 @@ public class Bullet : MonoBehaviour
         if (!collision.transform.CompareTag(Constants.BulletString))
         {
             m_Hit = true; 
+        }
+        else
+        {
+            return;
         }
 
         if (collision.transform.CompareTag(Constants.DancerString)) 
