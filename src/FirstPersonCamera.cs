@@ -43,7 +43,7 @@ public class FirstPersonCamera : MonoBehaviour
                 // Pitch is negated so moving the mouse up tilts the view up.
                 transform.eulerAngles = new Vector3(-yRot, xRot, 0);
                 // The body copies the full rotation, including pitch.
-                transform.parent.transform.eulerAngles = transform.eulerAngles;
+                transform.parent.eulerAngles = transform.eulerAngles;
                 break;
         }
     }

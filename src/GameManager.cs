@@ -96,7 +96,7 @@ public class GameManager : MonoBehaviour
     private void SetupGameReferences()
     {
         Player = GameObject.FindGameObjectWithTag(Constants.PlayerString).GetComponent<Player>();
-        m_PlayerUI = GameObject.Find(Constants.PlayerUIString).gameObject.GetComponent<Canvas>();
+        m_PlayerUI = GameObject.Find(Constants.PlayerUIString).GetComponent<Canvas>();
         m_HypeMeter = m_PlayerUI.transform.Find("HypeMeter").GetComponent<Slider>();
         m_EndScreen = GameObject.Find("EndScreen");
         // GameObject.Find skips inactive objects, so the end screen is hidden only after it has
@@ -109,10 +109,10 @@ public class GameManager : MonoBehaviour
         if (scene.name == Constants.GameSceneString)
         {
             Transform dancerSpawnParent = GameObject.Find("DancerSpawnParent").transform;
-            GameObject[] multipleDancer = GameObject.FindGameObjectsWithTag("Dancer");
+            GameObject[] multipleDancer = GameObject.FindGameObjectsWithTag(Constants.DancerString);
             for (int i = 0; i < multipleDancer.Length; i++)
             {
-                multipleDancer[i].transform.root.transform.SetParent(dancerSpawnParent);
+                multipleDancer[i].transform.root.SetParent(dancerSpawnParent);
             }
 
             GameObject playerPathSpline = GameObject.Find("Player PathSpline");

@@ -45,7 +45,7 @@ public class Player : MonoBehaviour
 
         while (Input.GetKey(KeyCode.Mouse0))
         {
-            Object bullet = Instantiate(Resources.Load("Prefabs/Bullet"), transform.position + m_MainCamera.transform.forward, Camera.main.transform.rotation);
+            Instantiate(Resources.Load("Prefabs/Bullet"), transform.position + m_MainCamera.transform.forward, Camera.main.transform.rotation);
             // The first bullet spawns at once, then one more every 0.4 s, so a 1 s hold fires 3.
             yield return new WaitForSeconds(0.4f);
         }

@@ -193,7 +193,6 @@ public class GameObject : Object
         Engine.Objects.Add(this);
     }
 
-    public GameObject gameObject => this;
     public bool activeSelf { get; private set; } = true;
     internal bool Active => activeSelf && (transform.parent == null || transform.parent.gameObject.Active);
 
