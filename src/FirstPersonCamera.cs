@@ -10,8 +10,8 @@ public class FirstPersonCamera : MonoBehaviour
     ///<summary>Maximum X axis angle.</summary>
     public float maxAngle = 45.0f;
 
-    float xRot = 0;
-    float yRot = 0;
+    float m_Yaw = 0;
+    float m_Pitch = 0;
 
     // Use this for initialization
     void Start()
@@ -35,13 +35,13 @@ public class FirstPersonCamera : MonoBehaviour
                 break;
             case EPlayerState.Playing:
 
-                yRot += Input.GetAxis("Mouse Y") * RotationSensitivity * Time.deltaTime;
-                xRot += Input.GetAxis("Mouse X") * RotationSensitivity * Time.deltaTime;
+                m_Pitch += Input.GetAxis("Mouse Y") * RotationSensitivity * Time.deltaTime;
+                m_Yaw += Input.GetAxis("Mouse X") * RotationSensitivity * Time.deltaTime;
                 // Only pitch is clamped, to between -45 and 45 degrees. Yaw grows without limit.
-                yRot = Mathf.Clamp(yRot, minAngle, maxAngle);
+                m_Pitch = Mathf.Clamp(m_Pitch, minAngle, maxAngle);
 
                 // Pitch is negated so moving the mouse up tilts the view up.
-                transform.eulerAngles = new Vector3(-yRot, xRot, 0);
+                transform.eulerAngles = new Vector3(-m_Pitch, m_Yaw, 0);
                 // The body copies the full rotation, including pitch.
                 transform.parent.eulerAngles = transform.eulerAngles;
                 break;
